@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ScorePopUp : MonoBehaviour
+{
+    public void Init(Sprite sprite)
+    {
+        GetComponent<SpriteRenderer>().sprite = sprite;
+    }
+}
