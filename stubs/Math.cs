@@ -158,9 +158,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random random = new System.Random();
-
-        public static void InitState(int seed) { random = new System.Random(seed); }
+        private static readonly System.Random random = new System.Random();
 
         /// <summary>min inclusive, max exclusive.</summary>
         public static int Range(int min, int max) => max > min ? random.Next(min, max) : min;

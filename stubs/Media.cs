@@ -101,8 +101,5 @@ namespace UnityEngine.SceneManagement
 
 namespace TMPro
 {
-    public class TextMeshPro : UnityEngine.Component
-    {
-        public string text;
-    }
+    public class TextMeshPro : UnityEngine.Component { }
 }
