@@ -220,7 +220,7 @@ namespace UnityEngine
         {
             frame++;
             Time.time = frame * Time.deltaTime;
-            foreach (MonoBehaviour b in Live<MonoBehaviour>().Where(b => !b.awoken))
+            foreach (MonoBehaviour b in Live<MonoBehaviour>())
                 if (b && !b.awoken && b.gameObject.activeInHierarchy)
                     b.Wake();
             foreach (MonoBehaviour b in Live<MonoBehaviour>().Where(b => b.enabled && !b.started))
