@@ -75,6 +75,9 @@ public class CameraBehaviour : MonoBehaviour
 
     //-----Screenshake Script
     private ScreenShaker screenShaker;
+    // The shake added in the last step, taken off again before the next lerp.
+    private Vector3 appliedPositionalShake = Vector3.zero;
+    private Quaternion appliedRotationShake = Quaternion.identity;
 
     private float initialLongestDistance = 0;
 
@@ -228,8 +231,8 @@ public class CameraBehaviour : MonoBehaviour
                 float p = Mathf.Clamp(totalZ / (bounds.z), 0, 1);
                 boundsMovementMultiplier = Mathf.Clamp(totalZ / (bounds.z), 0, 1);
             }
+            distanceMultiplier = Remap(distanceMultiplier, 0, 1, 1, maxDistanceMultiplier);
         }
-        distanceMultiplier = Remap(distanceMultiplier, 0, 1, 1, maxDistanceMultiplier);
 
 
         // Example: spread 20, minDist 10, boundsDiagonal 89.4, maxDist 90, multiplier 1. That
@@ -271,7 +274,7 @@ public class CameraBehaviour : MonoBehaviour
 
             for (int i = 0; i < activeTargets.Count; i++)
             {
-                float newDist = Remap(dists[i], 0, furthestTargetDist, 0, 1);
+                float newDist = furthestTargetDist > 0 ? Remap(dists[i], 0, furthestTargetDist, 0, 1) : 0;
                 weightTarget += dirs[i] * (Mathf.Pow(newDist, furtestTargetWeightMultiplier));
             }
             weightTarget /= activeTargets.Count;
@@ -329,8 +332,8 @@ public class CameraBehaviour : MonoBehaviour
         Vector3 backBound = shadowLocalCamPosZ - new Vector3(0, 0, -bounds.z + changedBoundriesOffset.z);
 
         //Setting horizontal limits
-        float horzFOV = Camera.main.fieldOfView;
-        float vertFOV = 2 * Mathf.Atan(Mathf.Tan((horzFOV * Mathf.Deg2Rad) / 2) * Camera.main.pixelHeight / Camera.main.pixelWidth) * Mathf.Rad2Deg;
+        float vertFOV = Camera.main.fieldOfView;
+        float horzFOV = 2 * Mathf.Atan(Mathf.Tan((vertFOV * Mathf.Deg2Rad) / 2) * Camera.main.pixelWidth / Camera.main.pixelHeight) * Mathf.Rad2Deg;
 
         float angleH = 90 - (horzFOV / 2);
         float angleUpV = cameraTiltAngle + (vertFOV / 2);
@@ -384,10 +387,12 @@ public class CameraBehaviour : MonoBehaviour
     private void UpdatePositionAndRotation()
     {
         //Setting position
-        cameraTrans.localPosition = Vector3.Lerp(cameraTrans.localPosition, offset, Time.fixedDeltaTime * 10) + screenShaker.FinalPositionalShake;
+        cameraTrans.localPosition = Vector3.Lerp(cameraTrans.localPosition - appliedPositionalShake, offset, Time.fixedDeltaTime * 10) + screenShaker.FinalPositionalShake;
         // The factor fixedDeltaTime × 10 closes 20% of the remaining gap per step at a 0.02 s
         // step.
-        cameraTrans.rotation = (Quaternion.Lerp(cameraTrans.rotation, Quaternion.Euler(cameraTiltAngle, 0, 0), Time.fixedDeltaTime * 10)) * screenShaker.FinalRotationShake;
+        cameraTrans.rotation = (Quaternion.Lerp(cameraTrans.rotation * Quaternion.Inverse(appliedRotationShake), Quaternion.Euler(cameraTiltAngle, 0, 0), Time.fixedDeltaTime * 10)) * screenShaker.FinalRotationShake;
+        appliedPositionalShake = screenShaker.FinalPositionalShake;
+        appliedRotationShake = screenShaker.FinalRotationShake;
         // moveSpeed 1 closes 2% of the gap to averageTarget per step at a 0.02 s step.
         transform.position = Vector3.Lerp(transform.position, averageTarget, Time.fixedDeltaTime * moveSpeed);
     }

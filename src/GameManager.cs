@@ -82,6 +82,7 @@ public class GameManager : MonoBehaviour
         else
         {
             Destroy(gameObject);
+            return;
         }
         // InitItem records each item's current pose as its scoring target, so this must run before
         // anything moves the items.
@@ -103,7 +104,8 @@ public class GameManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        instance = null;
+        if (instance == this)
+            instance = null;
     }
 
     /// <summary>

@@ -30,6 +30,7 @@ public class MessyCloud : MonoBehaviour
         active = true;
         cloud.Play();
         currentCloudPoint = 0;
+        timer = 0;
         // Each waypoint gets an equal share of the total time, e.g. 5 seconds over 5 points is 1
         // second per leg. cloudPoints must not be empty.
         timePerPoint = timeToReachEnd / cloudPoints.Count;

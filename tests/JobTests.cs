@@ -200,6 +200,12 @@ public class JobTests
         Assert.False(cloud.GetComponent<ParticleSystem>().isPlaying);
         for (int i = 0; i < start.Length; i++)
             Assert.True(Vector3.Distance(start[i], gameManager.items[i].transform.position) > 0.1f);
+
+        // Started again, the cloud sets off anew from where it stopped.
+        Vector3 end = cloud.transform.position;
+        cloud.StartCloud();
+        Engine.Frame();
+        Near(Vector3.Lerp(end, Get<List<Transform>>(cloud, "cloudPoints")[0].position, Time.deltaTime / Get<float>(cloud, "timePerPoint")), cloud.transform.position);
     }
 
     [Fact]
@@ -230,11 +236,28 @@ public class JobTests
         Run(10);
         Near(new Vector3(1, 0, 0), rig.transform.position, 0.05f);
 
-        // The bounds are 30 to each side, and the view must stay within them.
-        rig.RemoveTarget(left);
+        // Three targets on one spot: the rig goes to that spot.
+        rig.RemoveAllTargets();
+        for (int i = 0; i < 3; i++)
+            rig.AddTarget(new GameObject("Stacked") { transform = { position = new Vector3(5, 0, 0) } });
+        Run(10);
+        Near(new Vector3(5, 0, 0), rig.transform.position, 0.05f);
+
+        // The bounds are 30 to each side, and the view must stay within them. The field of view is
+        // the vertical angle, so on a 16:9 screen the view is about 91.5° wide.
+        rig.RemoveAllTargets();
+        rig.AddTarget(right);
         right.transform.position = new Vector3(40, 0, 0);
         Run(10);
-        Assert.InRange(rig.transform.position.x, 15, 29);
+        Camera camera = Camera.main;
+        float halfWidth = Mathf.Atan(Mathf.Tan(camera.fieldOfView / 2 * Mathf.Deg2Rad) * camera.pixelWidth / camera.pixelHeight);
+        Assert.Equal(30 - Mathf.Sin(halfWidth) * camera.transform.localPosition.magnitude, rig.transform.position.x, 1);
+
+        // Without Z compensation the distance stays as it is with targets level in Z.
+        float distance = camera.transform.localPosition.magnitude;
+        typeof(CameraBehaviour).GetField("compensateYDist", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(rig, false);
+        Run(1);
+        Assert.Equal(distance, camera.transform.localPosition.magnitude, 2);
 
         rig.CameraShake();
         Engine.Frame();
