@@ -161,8 +161,6 @@ public class CameraBehaviour : MonoBehaviour
             return;
         }
 
-        Vector3 p1 = Vector3.zero;
-
         activeTargets.Clear();
 
         float furthestTargetFront = Mathf.Infinity;
@@ -228,7 +226,6 @@ public class CameraBehaviour : MonoBehaviour
             // boundsMovementMultiplier keeps its last value whenever totalZ is negative.
             if (totalZ >= 0)
             {
-                float p = Mathf.Clamp(totalZ / (bounds.z), 0, 1);
                 boundsMovementMultiplier = Mathf.Clamp(totalZ / (bounds.z), 0, 1);
             }
             distanceMultiplier = Remap(distanceMultiplier, 0, 1, 1, maxDistanceMultiplier);

@@ -138,10 +138,6 @@ public class Item : MonoBehaviour
 
     private void OnCollisionEnter(Collision col)
     {
-        if (target)
-        {
-            float force = col.relativeVelocity.sqrMagnitude;
-        }
         if (col.gameObject.tag == "Ground")
         {
             PlaySound(SoundType.HIT);

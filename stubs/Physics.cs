@@ -35,7 +35,6 @@ namespace UnityEngine
     public class Collision
     {
         public GameObject gameObject;
-        public Vector3 relativeVelocity;
     }
 
     public static class Physics
@@ -66,10 +65,9 @@ namespace UnityEngine
                 rb.transform.position = position;
                 if (landed)
                 {
-                    Vector3 landing = rb.velocity;
                     rb.velocity = Vector3.zero;
                     if (above)
-                        SendAll(rb.gameObject, "OnCollisionEnter", new Collision { gameObject = ground, relativeVelocity = landing });
+                        SendAll(rb.gameObject, "OnCollisionEnter", new Collision { gameObject = ground });
                 }
             }
 
