@@ -173,37 +173,36 @@ public class CameraBehaviour : MonoBehaviour
         {
             //Setting the target position
             GameObject obj = targets[i];
-            // This reduces to: skip a target only when it is inactive and skipDisabledTargets is
-            // set.
-            if (!obj.activeSelf && (obj.activeSelf || skipDisabledTargets)) continue;
+            // Skip a target only when it is inactive and skipDisabledTargets is set.
+            if (!obj.activeSelf && skipDisabledTargets) continue;
 
-            Transform t1 = targets[i].transform;
-            activeTargets.Add(t1.gameObject);
-            averageTarget += t1.position;
+            Transform targetTrans = targets[i].transform;
+            activeTargets.Add(targetTrans.gameObject);
+            averageTarget += targetTrans.position;
 
 
             // j starts at i and the target itself is skipped, so each pair is compared once.
             for (int j = i; j < targets.Count; j++)
             {
-                GameObject j1 = targets[j];
-                if (j1 == obj) continue;
+                GameObject otherObj = targets[j];
+                if (otherObj == obj) continue;
 
-                if (!j1.activeSelf && (j1.activeSelf || skipDisabledTargets))
+                if (!otherObj.activeSelf && skipDisabledTargets)
                     continue;
                 //Setting the next target
-                float dist = Vector3.Distance(t1.position, targets[j].transform.position);
+                float dist = Vector3.Distance(targetTrans.position, targets[j].transform.position);
                 if (dist > longestDistance)
                 {
                     longestDistance = dist;
                 }
                 // yDist keeps the largest Z spread between any pair of targets.
-                float zDist = Mathf.Abs(t1.position.z - targets[j].transform.position.z);
+                float zDist = Mathf.Abs(targetTrans.position.z - targets[j].transform.position.z);
                 if (yDist < zDist)
                 {
                     yDist = zDist;
                 }
 
-                float z = t1.position.z;
+                float z = targetTrans.position.z;
                 if(z > furthestTargetBack)
                 {
                     furthestTargetBack = z;
