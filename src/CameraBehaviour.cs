@@ -386,7 +386,7 @@ public class CameraBehaviour : MonoBehaviour
         cameraTrans.localPosition = Vector3.Lerp(cameraTrans.localPosition - appliedPositionalShake, offset, Time.fixedDeltaTime * 10) + screenShaker.FinalPositionalShake;
         // The factor fixedDeltaTime × 10 closes 20% of the remaining gap per step at a 0.02 s
         // step.
-        cameraTrans.rotation = (Quaternion.Lerp(cameraTrans.rotation * Quaternion.Inverse(appliedRotationShake), Quaternion.Euler(cameraTiltAngle, 0, 0), Time.fixedDeltaTime * 10)) * screenShaker.FinalRotationShake;
+        cameraTrans.rotation = Quaternion.Lerp(cameraTrans.rotation * Quaternion.Inverse(appliedRotationShake), Quaternion.Euler(cameraTiltAngle, 0, 0), Time.fixedDeltaTime * 10) * screenShaker.FinalRotationShake;
         appliedPositionalShake = screenShaker.FinalPositionalShake;
         appliedRotationShake = screenShaker.FinalRotationShake;
         // moveSpeed 1 closes 2% of the gap to averageTarget per step at a 0.02 s step.
@@ -401,7 +401,7 @@ public class CameraBehaviour : MonoBehaviour
     {
         //Setting position
         cameraTrans.localPosition = offset + screenShaker.FinalPositionalShake;
-        cameraTrans.rotation = (Quaternion.Euler(cameraTiltAngle, 0, 0)) * screenShaker.FinalRotationShake;
+        cameraTrans.rotation = Quaternion.Euler(cameraTiltAngle, 0, 0) * screenShaker.FinalRotationShake;
     }
 
     public void CameraShake(float impact = 1)

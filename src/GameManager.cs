@@ -312,7 +312,7 @@ public class GameManager : MonoBehaviour
 
     private void EndOfGame()
     {
-        (players[0]).GetComponent<PlayerInput>().EndGameControls();
+        players[0].GetComponent<PlayerInput>().EndGameControls();
     }
 
     private void Update()
