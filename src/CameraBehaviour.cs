@@ -225,7 +225,7 @@ public class CameraBehaviour : MonoBehaviour
             // boundsMovementMultiplier keeps its last value whenever totalZ is negative.
             if (totalZ >= 0)
             {
-                boundsMovementMultiplier = Mathf.Clamp(totalZ / (bounds.z), 0, 1);
+                boundsMovementMultiplier = Mathf.Clamp(totalZ / bounds.z, 0, 1);
             }
             distanceMultiplier = Remap(distanceMultiplier, 0, 1, 1, maxDistanceMultiplier);
         }

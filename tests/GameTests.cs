@@ -7,8 +7,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test a job of the game, each in the example's scene.</summary>
-public class JobTests
+/// <summary>One test for each thing the game does, each in the example's scene.</summary>
+public class GameTests
 {
     private static GameManager NewScene()
     {
