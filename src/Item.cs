@@ -52,10 +52,10 @@ public class Item : MonoBehaviour
         {
             // While held, the item turns up to 10° per frame toward the holder's facing. Physics
             // is re-enabled once it is within 1°.
-            Quaternion targetRot = Quaternion.LookRotation(target.forward, Vector3.up);
-            if (Quaternion.Angle(transform.rotation, targetRot * defaultRotation) > 1)
+            Quaternion targetRot = Quaternion.LookRotation(target.forward, Vector3.up) * defaultRotation;
+            if (Quaternion.Angle(transform.rotation, targetRot) > 1)
             {
-                tr.rotation = Quaternion.RotateTowards(transform.rotation, targetRot * defaultRotation, 10);
+                tr.rotation = Quaternion.RotateTowards(transform.rotation, targetRot, 10);
             }
             else
             {
